@@ -183,7 +183,7 @@ namespace DWGDimensionBlockRelation
                                     }
                                 }
                                 ////以下是对候选对象的处理
-                                else if ((id.ObjectClass.DxfName == "DIMENSION") || (id.ObjectClass.DxfName == "HATCH") || (id.ObjectClass.DxfName == "TABLE"))
+                                else if ((id.ObjectClass.DxfName == "DIMENSION") || (id.ObjectClass.DxfName == "HATCH") || (id.ObjectClass.DxfName == "ACAD_TABLE"))
                                 {
                                     Entity ent;
                                     ent = id.GetObject(OpenMode.ForRead) as Entity;

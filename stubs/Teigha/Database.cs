@@ -63,7 +63,7 @@ namespace Teigha.DatabaseServices
                 else if (section == "BLOCKS" && type == "BLOCK")
                 {
                     DBObject begin = Add(new DBObject(), type, data);
-                    block = FindBlock(begin.Get(2)) ?? AddBlock(begin.Get(2));
+                    block = FindOrAddBlock(begin.Get(2));
                     block.Origin = begin.Point(10);
                 }
                 else if (section == "BLOCKS" && type == "ENDBLK")
@@ -73,8 +73,7 @@ namespace Teigha.DatabaseServices
                     Entity entity = Add(NewEntity(type), type, data);
                     if (section == "ENTITIES")
                     {
-                        string space = entity.Get(67) == "1" ? "*Paper_Space" : "*Model_Space";
-                        block = FindBlock(space) ?? AddBlock(space);
+                        block = FindOrAddBlock(entity.Get(67) == "1" ? "*Paper_Space" : "*Model_Space");
                     }
                     block.Entities.Add(entity);
                 }
@@ -104,8 +103,10 @@ namespace Teigha.DatabaseServices
             return obj;
         }
 
-        private BlockTableRecord AddBlock(string name)
+        /// <summary>The block record of that name, added where the file has none.</summary>
+        private BlockTableRecord FindOrAddBlock(string name)
         {
+            if (FindBlock(name) is BlockTableRecord found) return found;
             var record = Add(new BlockTableRecord(), "BLOCK_RECORD", new List<(int Code, string Value)> { (2, name) });
             blocks.Records.Add(record);
             return record;

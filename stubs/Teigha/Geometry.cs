@@ -49,11 +49,10 @@ namespace Teigha.Geometry
         /// The arc centre + u·cos t + v·sin t for t from start to end (radians, end above start).
         /// </summary>
         internal Curve2d(Point2d c, double ux, double uy, double vx, double vy, double start, double end)
-            : this(new Point2d(c.X + ux * Math.Cos(start) + vx * Math.Sin(start), c.Y + uy * Math.Cos(start) + vy * Math.Sin(start)),
-                   new Point2d(c.X + ux * Math.Cos(end) + vx * Math.Sin(end), c.Y + uy * Math.Cos(end) + vy * Math.Sin(end)),
-                   Math.Abs(end - start - 2 * Math.PI) < 1e-9)
-        {
-        }
+            : this(At(c, ux, uy, vx, vy, start), At(c, ux, uy, vx, vy, end), Math.Abs(end - start - 2 * Math.PI) < 1e-9) { }
+
+        private static Point2d At(Point2d c, double ux, double uy, double vx, double vy, double t) =>
+            new Point2d(c.X + ux * Math.Cos(t) + vx * Math.Sin(t), c.Y + uy * Math.Cos(t) + vy * Math.Sin(t));
 
         private readonly bool closed;
 

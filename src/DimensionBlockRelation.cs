@@ -201,9 +201,9 @@ namespace DWGDimensionBlockRelation
                                                 {
                                                     dimblockname = bl.Name;
                                                 }
-                                                DimRelations = DimRelations + "|" + ((DBObject)dim).Handle.ToString() + "|" + dimblockname;
+                                                DimRelations = DimRelations + "|" + dim.Handle.ToString() + "|" + dimblockname;
                                                 Point3d pt = dim.DimBlockPosition;
-                                                DimPoints.Add(((DBObject)dim).Handle.ToString(), pt);
+                                                DimPoints.Add(dim.Handle.ToString(), pt);
                                             }                                      
                                         }
                                         if (ent is Table)
@@ -212,8 +212,8 @@ namespace DWGDimensionBlockRelation
                                             Point3d pt=tb.Position;
                                             // Tables share the dimension list and point table,
                                             // paired with the table's name.
-                                            DimRelations=DimRelations +"|"+ ((DBObject)tb).Handle.ToString()+"|"+tb.Name;
-                                            DimPoints.Add(((DBObject)tb).Handle.ToString(), pt);
+                                            DimRelations=DimRelations +"|"+ tb.Handle.ToString()+"|"+tb.Name;
+                                            DimPoints.Add(tb.Handle.ToString(), pt);
                                         }
                                         if (ent is Hatch)
                                         {

@@ -232,7 +232,6 @@ namespace DWGDimensionBlockRelation
                                                     // vertex pairs with vertex 0 to form the closing
                                                     // edge.
                                                     int cnt = hatchLoop.Polyline.Count;
-                                                    double[] list = new double[cnt * 5];
                                                     for (int j = 0; j < cnt; j++)
                                                     {
                                                         Edge edge=new Edge();
@@ -268,7 +267,6 @@ namespace DWGDimensionBlockRelation
                                                             edge.EdgeType = "CircularArc";
                                                             edge.Center = new Point2d(ex, ey);
                                                         }
-                                                        int oIndex = j * 5;
                                                         edgeList.Add(edge);
                                                     }
                                                 }
@@ -442,9 +440,7 @@ namespace DWGDimensionBlockRelation
         /// </summary>
         public int GetHatchLoopType(string HatchHandle, int Index)
         {
-            int[] list=(int[])HatchHoleInfos[HatchHandle];
-            int type=list[Index];
-            return type;
+            return ((int[])HatchHoleInfos[HatchHandle])[Index];
         }
 
         public string GetHasClipBlockRefHandles()
